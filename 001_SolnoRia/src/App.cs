@@ -131,7 +131,7 @@ namespace SolnoRia
 			// MainPage.
 			var currPage = MainPage.Navigation.ModalStack.LastOrDefault();
 			if (currPage is Views.Home) {
-				((currPage as Views.Home).AtualizaStatusApp());
+				(currPage as Views.Home).AtualizaStatusApp();
 			}
 		}
 	}

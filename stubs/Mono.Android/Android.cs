@@ -1,0 +1,23 @@
+// Stand-in for Mono.Android (not served): only the names that 002_OrgXwalkCore uses.
+using System;
+
+namespace Android.Runtime
+{
+    public interface IJavaObject
+    {
+    }
+
+    public class RegisterAttribute : Attribute
+    {
+        public RegisterAttribute(string name, string signature, string connector)
+        {
+        }
+    }
+}
+
+namespace Android.Net
+{
+    public class Uri
+    {
+    }
+}
