@@ -153,7 +153,7 @@ public class Phone : IPlatformServices, ISystemResourcesProvider, IDeserializer,
         foreach (var action in queue.GetConsumingEnumerable())
         {
             try { action(); }
-            catch (Exception e) { Out.WriteLine("error: " + e); }
+            catch (Exception e) { Out.WriteLine("error: " + e.Message); }
             if (queue.Count == 0)
                 Refresh(false);
         }
