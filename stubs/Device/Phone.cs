@@ -96,7 +96,8 @@ public class Phone : IPlatformServices, ISystemResourcesProvider, IDeserializer,
                 case "tap": Tap(Page.FindByName<Element>(word[1])); break;
                 case "web": Web.InvokeAction(line.Substring(4)); break;
                 case "back": MessagingCenter.Send(new VoltarMessage(), "HISTORY_BACK"); break;
-                case "resume": App.SendSleep(); App.SendResume(); break;
+                // As Android's AppCompat platform does by default, the page disappears on pause and appears on resume.
+                case "resume": Page.SendDisappearing(); App.SendSleep(); App.SendResume(); Page.SendAppearing(); break;
                 case "yes":
                 case "no":
                     var alert = Alerts[0];

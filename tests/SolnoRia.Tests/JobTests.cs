@@ -164,6 +164,11 @@ namespace SolnoRia.Tests
         {
             using var phone = Home("--capsule");
             Assert.True(phone.WaitFor(() => phone.Js.Any(js => js.Contains("scope.APP_OBJ = {\"statusCapsule\":1,"))));
+            // Home appears again on each resume: still one script for each app object.
+            phone.Do("resume");
+            phone.Do("resume");
+            Thread.Sleep(300);
+            Assert.Equal(phone.Native.Count(e => e == "GET_OBJECT|APP_OBJ"), phone.Js.Count);
         }
 
         [Fact]
@@ -205,7 +210,8 @@ namespace SolnoRia.Tests
             Assert.True(phone.WaitFor(() => phone.Url == portal + "/portal/#!/home"));
             var asked = phone.Native.Count(e => e == "GET_OBJECT|APP_OBJ");
             phone.Do("resume");
-            Assert.True(phone.WaitFor(() => phone.Native.Count(e => e == "GET_OBJECT|APP_OBJ") == asked + 1));
+            // App.OnResume asks, and so does Home appearing again.
+            Assert.True(phone.WaitFor(() => phone.Native.Count(e => e == "GET_OBJECT|APP_OBJ") == asked + 2));
         }
     }
 }

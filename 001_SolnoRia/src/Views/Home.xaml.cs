@@ -60,7 +60,9 @@ namespace SolnoRia.Views
             _menuWebApp.TranslateTo(0, 0, 2000, Easing.BounceOut);
 
             // Handlers run on the main thread because SetAppObject may touch the UI while the
-            // message can arrive from elsewhere.
+            // message can arrive from elsewhere. The subscription of an earlier appearing is
+            // dropped first, so each message is handled once.
+            MessagingCenter.Unsubscribe<AppObjMessage>(this, "AppObjMessage");
             MessagingCenter.Subscribe<AppObjMessage>(this, "AppObjMessage", message => {
                 Device.BeginInvokeOnMainThread(() =>
                 {
