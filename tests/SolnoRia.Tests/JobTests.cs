@@ -102,7 +102,7 @@ namespace SolnoRia.Tests
             phone.Do("no");
             Assert.StartsWith("Para o uso do Mobi é necessário instalar o certificado", Alert(phone));
             phone.Do("yes");
-            Assert.True(phone.WaitFor(() => phone.Native.Contains("CERT_BCNET_INSTALAR|http://certs.example/htms/certificados/ac.crt")));
+            Assert.True(phone.WaitFor(() => phone.Native.Contains("CERT_BCNET_INSTALAR|https://certs.example/htms/certificados/ac.crt")));
         }
 
         [Fact]

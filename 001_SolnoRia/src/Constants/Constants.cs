@@ -19,7 +19,7 @@ namespace SolnoRia.Constants
         public static String URL_ACESSO_ACOMPANHAR = "https://portal.example/api/acesso/acompanhar";
         public static String URL_CONEXAO_VPN = "https://gateway.example";
         public static String URL_CONEXAO_WIFI_BC = "https://portal.example/check";
-        public static String URL_CERT_BCNET = "http://certs.example/htms/certificados/ac.crt";
+        public static String URL_CERT_BCNET = "https://certs.example/htms/certificados/ac.crt";
         /// <summary>
         /// URI_OPEN_APP, URI_CONFIG_APP and both install tables are keyed by the same app names, so
         /// a new app needs an entry in each.
