@@ -60,8 +60,8 @@ namespace SolnoRia.Models
          */
         public static void TrataEventos(String IDEvento)
         {
-            int pos = IDEvento.LastIndexOf('|');
-            String tipo = IDEvento.Substring(0, pos);
+            int pos = IDEvento.IndexOf('|');
+            String tipo = pos < 0 ? IDEvento : IDEvento.Substring(0, pos);
             String resposta = IDEvento.Substring(pos+1);
 
 

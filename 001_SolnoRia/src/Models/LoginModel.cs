@@ -49,19 +49,22 @@ namespace SolnoRia.Models
                         PreAuthenticate = true,
                     };
 
-                    var response = await new HttpClient(httpClientHandler).GetAsync(Constants.Constants.URL_AUTENTICA_BCNET);
-                    
-                    
-                    if (response.IsSuccessStatusCode)
+                    using (var client = new HttpClient(httpClientHandler))
                     {
-                        // Credentials are kept only after a success status, so a rejected login
-                        // leaves any earlier App.credenciais in place.
-                        App.credenciais = temp_credencial;
-                        App.info = new AppInfo(await response.Content.ReadAsStringAsync());
-                        return null;
+                        var response = await client.GetAsync(Constants.Constants.URL_AUTENTICA_BCNET);
+                    
+                    
+                        if (response.IsSuccessStatusCode)
+                        {
+                            // Credentials are kept only after a success status, so a rejected login
+                            // leaves any earlier App.credenciais in place.
+                            App.credenciais = temp_credencial;
+                            App.info = new AppInfo(await response.Content.ReadAsStringAsync());
+                            return null;
+                        }
+                        else
+                            return "Não foi possível conectar. Usuário ou senha inválido";
                     }
-                    else
-                        return "Não foi possível conectar. Usuário ou senha inválido";
                 }
                 catch (Exception ex)
                 {
