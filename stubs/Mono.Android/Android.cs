@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android (not served): only the names that 002_OrgXwalkCore uses.
+// Stand-in for Mono.Android (not served): only the names that Org.Xwalk.Core uses.
 using System;
 
 namespace Android.Runtime
