@@ -28,12 +28,12 @@ namespace SolnoRia
 			MessagingCenter.Unsubscribe<AppObjMessage>(this,"AppObjMessage");
 			try 
 			{ 
-				using (var _client2 = new HttpClient())
+				using (var client = new HttpClient())
 				{
 					// Only a thrown request reaches the prompts below; a non-success status code
 					// also ends the method without prompting.
-					var response2 = await _client2.GetAsync(Constants.Constants.URL_CONEXAO_WIFI_BC);
-					if (response2.IsSuccessStatusCode)
+					var response = await client.GetAsync(Constants.Constants.URL_CONEXAO_WIFI_BC);
+					if (response.IsSuccessStatusCode)
 						return;
 				}
 			} catch (Exception) {
@@ -130,8 +130,8 @@ namespace SolnoRia
 			// Home is pushed modally from Login, so it is looked for on the modal stack, not as
 			// MainPage.
 			var currPage = MainPage.Navigation.ModalStack.LastOrDefault();
-			if (currPage is Views.Home) {
-				(currPage as Views.Home).AtualizaStatusApp();
+			if (currPage is Views.Home home) {
+				home.AtualizaStatusApp();
 			}
 		}
 	}

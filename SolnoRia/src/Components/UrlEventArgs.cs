@@ -9,9 +9,9 @@ namespace SolnoRia.Components
     {
         public string url { get; set; }
 
-        public LoadUrlArgs(string myString)
+        public LoadUrlArgs(string url)
         {
-            url = myString;
+            this.url = url;
         }
     }
 
@@ -19,9 +19,9 @@ namespace SolnoRia.Components
     {
         public string js { get; set; }
 
-        public EvaluateJSEventArgs(string myString)
+        public EvaluateJSEventArgs(string js)
         {
-            js = myString;
+            this.js = js;
         }
     }
 

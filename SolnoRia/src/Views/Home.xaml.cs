@@ -13,7 +13,7 @@ namespace SolnoRia.Views
     {
 
         private string _url;
-        private static HybridWebView w;
+        private static HybridWebView webView;
         static Image imgVoltar;
 
 
@@ -32,7 +32,7 @@ namespace SolnoRia.Views
             _webView.RegisterAction(s => HomeModel.TrataEventos(s));
             // Static copies let the static methods reach this page's controls, so they always
             // point at the most recently built Home.
-            w = _webView;
+            webView = _webView;
             imgVoltar = _imageVoltar;
             // Only Android subscribes to HISTORY_BACK, so a posted back message reuses the same
             // back-or-exit flow as the bar button.
@@ -49,7 +49,7 @@ namespace SolnoRia.Views
 
         public static HybridWebView GetWebview()
         {
-            return w;
+            return webView;
         }
 
         protected override void OnAppearing()
@@ -83,7 +83,7 @@ namespace SolnoRia.Views
 
         public static void AbrirWebAppUrl(string url)
         {            
-           w.LoadUrl(url);
+           webView.LoadUrl(url);
         }
 
         public static void EstouNaPaginaHome(string resposta)
@@ -129,7 +129,7 @@ namespace SolnoRia.Views
         public void voltarHome(object sender, EventArgs e)
         {
             animarImagem(_imageHome);
-            w.LoadUrl(Constants.Constants.URL_HOME);
+            webView.LoadUrl(Constants.Constants.URL_HOME);
 
         }
 
