@@ -23,12 +23,7 @@ namespace SolnoRia.Models
         {
             try
             {
-                var httpClientHandler = new HttpClientHandler
-                {
-                    Credentials = App.credenciais,
-                };
-
-                using (var handler = httpClientHandler)
+                using (var handler = new HttpClientHandler { Credentials = App.credenciais })
                 using (var client = new HttpClient(handler))
                 {
                     // .Result blocks the calling thread until the request completes, so the only
@@ -36,7 +31,7 @@ namespace SolnoRia.Models
                     var response = client.GetAsync(Constants.Constants.URL_AUTENTICA_BCNET).Result;
                     if (response.IsSuccessStatusCode)
                     {
-                        var json = await response.Content.ReadAsStringAsync();
+                        await response.Content.ReadAsStringAsync();
                         return true;
                     }
                     else
@@ -44,7 +39,7 @@ namespace SolnoRia.Models
                         return false;
                     }
                 }
-            } catch(Exception e)
+            } catch(Exception)
             {
                 return false;
             }
@@ -108,7 +103,7 @@ namespace SolnoRia.Models
          */ 
         public static async void SetAppObject(AppObjMessage msg)
         {
-            string stringMessage = Newtonsoft.Json.JsonConvert.SerializeObject(msg);
+            string stringMessage = JsonConvert.SerializeObject(msg);
 
             // Braces are doubled because String.Format treats single braces as placeholders. The
             // serialized JSON is inserted as a JavaScript object literal; if Angular has no body

@@ -36,11 +36,11 @@ namespace SolnoRia.Models
             {
                 try
                 {
-                    var temp_credencial = new NetworkCredential(usuario, senha, "BCNET");
+                    var credencial = new NetworkCredential(usuario, senha, "BCNET");
                     var credCache = new CredentialCache();
                     // The cache binds the credential to the NTLM scheme for this one URI, so the
                     // handler offers it only to that challenge.
-                    credCache.Add(new Uri(Constants.Constants.URL_AUTENTICA_BCNET), "NTLM", temp_credencial);
+                    credCache.Add(new Uri(Constants.Constants.URL_AUTENTICA_BCNET), "NTLM", credencial);
                     
 
                     var httpClientHandler = new HttpClientHandler
@@ -58,7 +58,7 @@ namespace SolnoRia.Models
                         {
                             // Credentials are kept only after a success status, so a rejected login
                             // leaves any earlier App.credenciais in place.
-                            App.credenciais = temp_credencial;
+                            App.credenciais = credencial;
                             App.info = new AppInfo(await response.Content.ReadAsStringAsync());
                             return null;
                         }
@@ -66,7 +66,7 @@ namespace SolnoRia.Models
                             return "Não foi possível conectar. Usuário ou senha inválido";
                     }
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     // Any exception, including network, TLS and AppInfo parsing failures, is
                     // reported as a network-reachability message.

@@ -8,10 +8,7 @@ namespace SolnoRia.Models
     {
         static Version VersaoApp()
         {
-            var assembly = typeof(Updater)
-                .GetTypeInfo().Assembly;
-            var version = assembly.GetName().Version;
-            return version;
+            return typeof(Updater).GetTypeInfo().Assembly.GetName().Version;
         }
 
         /// <summary>
