@@ -29,7 +29,6 @@ namespace SolnoRia.Views
 
 		async void executaLogin(object sender, EventArgs e)
 		{
-			// Throws if the field was never filled in, since Text is then null.
 			string usuario = entryUsuario.Text.ToLower().Trim();
 			string senha = entrySenha.Text;
 
