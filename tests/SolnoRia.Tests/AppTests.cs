@@ -15,7 +15,7 @@ namespace SolnoRia.Tests
     /// <summary>
     /// Each test starts the real App on the device stand-in, against the portal stand-in on a free loopback port.
     /// </summary>
-    public class JobTests
+    public class AppTests
     {
         const string Down = "http://127.0.0.1:1";
         static readonly string portal = StartPortal();
