@@ -42,20 +42,20 @@ public static class Portal
     {
         var target = Encoding.Unicode.GetBytes("BCNET");
         var info = new MemoryStream();
-        var w = new BinaryWriter(info);
+        var writer = new BinaryWriter(info);
         foreach (var id in new short[] { 1, 2 })
         {
-            w.Write(id); w.Write((short)target.Length); w.Write(target);
+            writer.Write(id); writer.Write((short)target.Length); writer.Write(target);
         }
-        w.Write(0);
+        writer.Write(0);
         var msg = new MemoryStream();
-        w = new BinaryWriter(msg);
-        w.Write(Encoding.ASCII.GetBytes("NTLMSSP\0")); w.Write(2);
-        w.Write((short)target.Length); w.Write((short)target.Length); w.Write(56);
-        w.Write(flags | 0x00800000); w.Write(Guid.NewGuid().ToByteArray(), 0, 8); w.Write(0L);
-        w.Write((short)info.Length); w.Write((short)info.Length); w.Write(56 + target.Length);
-        w.Write(new byte[] { 6, 1, 0, 0, 0, 0, 0, 15 });
-        w.Write(target); w.Write(info.ToArray());
+        writer = new BinaryWriter(msg);
+        writer.Write(Encoding.ASCII.GetBytes("NTLMSSP\0")); writer.Write(2);
+        writer.Write((short)target.Length); writer.Write((short)target.Length); writer.Write(56);
+        writer.Write(flags | 0x00800000); writer.Write(Guid.NewGuid().ToByteArray(), 0, 8); writer.Write(0L);
+        writer.Write((short)info.Length); writer.Write((short)info.Length); writer.Write(56 + target.Length);
+        writer.Write(new byte[] { 6, 1, 0, 0, 0, 0, 0, 15 });
+        writer.Write(target); writer.Write(info.ToArray());
         return msg.ToArray();
     }
 }
